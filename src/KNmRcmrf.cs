@@ -48,13 +48,10 @@ namespace KNmRcmrfBD {
                     return System.DBNull.Value;
                 }
                 return resultados;
-            } catch (TimeoutException) {
+            } catch (TimeoutException e) {
+                // The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                object resultados = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resultados == null) {
-                    return System.DBNull.Value;
-                }
-                return resultados;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             } catch (Exception e) {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
@@ -339,14 +336,10 @@ namespace KNmRcmrfBD {
                 int Retorno = com.EjecutarSQL(data_in2, out data_out, out pStError);
                 pDataOUT = data_out;
                 return Retorno;
-            } catch (TimeoutException) {
+            } catch (TimeoutException Ex) {
+                // The server may already have run the statement, so it is not sent again.
                 InicializaServer();
-                object[] data_in3;
-                data_in3 = (object[])pDataIN;
-                object[] data_out;
-                int Retorno = com.EjecutarSQL(data_in3, out data_out, out pStError);
-                pDataOUT = data_out;
-                return Retorno;
+                throw new System.Runtime.InteropServices.COMException(Ex.GetType().FullName + "  " + Message);
             } catch (Exception Ex) {
                 throw new System.Runtime.InteropServices.COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
@@ -372,8 +365,11 @@ namespace KNmRcmrfBD {
         public void Set_Appserver(string valueA, string valueB) {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one. Both values are kept for
-            // later reconnects.
+            // Aborts the previous channel, which may be faulted, and replaces it. Both values are
+            // kept for later reconnects.
+            if (com != null) {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKNmRcmrfWCF>(valueA, valueB).Channel;
         }
 

@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Threading;
 using AppServer;
 using Xunit;
 
@@ -126,17 +129,52 @@ namespace KNmRcmrfBD.Tests {
         public void ReconectaYRepiteElIngresoTrasPerderLaConexion() {
             Ingresar();
             int errores, registros;
-            Reiniciar("clave1");
-            Assert.Equal(DBNull.Value, servidor.AS_ApplyUpdates("Productos", "Pan", -1, out errores, ref owner));
+            servidor.AS_ApplyUpdates("Productos", "Pan", -1, out errores, ref owner);
             Reiniciar("clave1");
             Assert.Equal("Pan", Leer("Productos", -1, out registros));
-            Reiniciar("clave1");
-            object salida;
-            string error;
-            Assert.Equal(0, servidor.EjecutarSQL(new object[] { "SELECT 2" }, out salida, out error));
 
             Reiniciar("clave2");
             Assert.Equal("Usuario o clave no válidos", Assert.Throws<COMException>(() => Leer("Productos", -1, out registros)).Message);
+        }
+
+        /// <summary>
+        /// Holds the stand-in for a second on each call whose line names "Lento", and keeps what it prints.
+        /// </summary>
+        private class ConsolaLenta : StringWriter {
+            public override void WriteLine(string linea) {
+                base.WriteLine(linea);
+                if (linea.Contains("Lento")) {
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        // Brings the timeout of KNmRcmrf's current channel below ConsolaLenta's hold.
+        private void Acortar() {
+            object canal = typeof(KNmRcmrf).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(servidor);
+            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromMilliseconds(300);
+        }
+
+        [Fact]
+        public void TiempoAgotadoNoRepiteApplyUpdatesNiEjecutarSQL() {
+            Ingresar();
+            int errores, registros;
+            object salida;
+            string error;
+            TextWriter consola = Console.Out;
+            ConsolaLenta impreso = new ConsolaLenta();
+            Console.SetOut(impreso);
+            try {
+                Acortar();
+                Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("Lento", "L1", -1, out errores, ref owner));
+                Acortar();
+                Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "UPDATE Lento" }, out salida, out error));
+                Thread.Sleep(1500);
+            } finally {
+                Console.SetOut(consola);
+            }
+            Assert.Equal("L1", Leer("Lento", -1, out registros));
+            Assert.Single(Regex.Matches(impreso.ToString(), "^EjecutarSQL", RegexOptions.Multiline));
         }
 
         [Fact]
