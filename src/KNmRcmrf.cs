@@ -68,7 +68,7 @@ namespace KNmRcmrfBD {
                 Params = "";
             }
             object[] pStr;
-            if (Params is object[] && !(Params is DBNull)) {
+            if (Params is object[]) {
                 pStr = (object[])Params;
             } else {
                 pStr = new object[1];
@@ -108,14 +108,12 @@ namespace KNmRcmrfBD {
                 pStr[0] = "";
             }
             try {
-                object resultados = com.AS_DataRequest(ProviderName, pStr);
-                return resultados;
+                return com.AS_DataRequest(ProviderName, pStr);
             } catch (FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             } catch (CommunicationException) {
                 InicializaServer();
-                object resultados = com.AS_DataRequest(ProviderName, pStr);
-                return resultados;
+                return com.AS_DataRequest(ProviderName, pStr);
             } catch (TimeoutException e) {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             } catch (Exception e) {
@@ -125,14 +123,12 @@ namespace KNmRcmrfBD {
 
         public object AS_GetProviderNames() {
             try {
-                object resultados = com.AS_GetProviderNames();
-                return resultados;
+                return com.AS_GetProviderNames();
             } catch (FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             } catch (CommunicationException) {
                 InicializaServer();
-                object resultados = com.AS_GetProviderNames();
-                return resultados;
+                return com.AS_GetProviderNames();
             } catch (TimeoutException e) {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             } catch (Exception e) {
@@ -142,14 +138,12 @@ namespace KNmRcmrfBD {
 
         public object AS_GetParams(string ProviderName, ref object OwnerData) {
             try {
-                object resultados = com.AS_GetParams(ProviderName, ref OwnerData);
-                return resultados;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             } catch (FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             } catch (CommunicationException) {
                 InicializaServer();
-                object resultados = com.AS_GetParams(ProviderName, ref OwnerData);
-                return resultados;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             } catch (TimeoutException e) {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             } catch (Exception e) {
@@ -159,14 +153,12 @@ namespace KNmRcmrfBD {
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData) {
             try {
-                object resultados = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return resultados;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             } catch (FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             } catch (CommunicationException) {
                 InicializaServer();
-                object resultados = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return resultados;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             } catch (TimeoutException e) {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             } catch (Exception e) {
@@ -288,8 +280,7 @@ namespace KNmRcmrfBD {
         public int GenerarRMT(object pDataIN) {
             try {
                 object[] datain = (object[])pDataIN;
-                int Retorno = com.GenerarRMT(datain);
-                return Retorno;
+                return com.GenerarRMT(datain);
             } catch (FaultException ex) {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             } catch (CommunicationException ex) {
@@ -330,8 +321,7 @@ namespace KNmRcmrfBD {
                 InicializaServer();
                 // The input is cast again from pDataIN, because data_in is not definitely assigned
                 // inside the catch block.
-                object[] data_in2;
-                data_in2 = (object[])pDataIN;
+                object[] data_in2 = (object[])pDataIN;
                 object[] data_out;
                 int Retorno = com.EjecutarSQL(data_in2, out data_out, out pStError);
                 pDataOUT = data_out;
