@@ -9,7 +9,7 @@ namespace KNmRcmrfBD {
     [Guid("2391BB3E-EDCB-4322-A974-52F69D2AC765")]
     [ComVisible(true)]
     public interface IAppServerProxy {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStDireccion, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

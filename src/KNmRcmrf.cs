@@ -27,8 +27,8 @@ namespace KNmRcmrfBD {
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Direccion;
+        private string g_Servicio;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) {
             try {
@@ -347,20 +347,20 @@ namespace KNmRcmrfBD {
         /// ProgramLogin, so the caller then retries on whatever channel Set_Appserver built.
         /// </summary>
         private void InicializaServer() {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Direccion, g_Servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB) {
-            g_valueA = valueA;
-            g_valueB = valueB;
+        public void Set_Appserver(string pStDireccion, string pStServicio) {
+            g_Direccion = pStDireccion;
+            g_Servicio = pStServicio;
             // Aborts the previous channel, which may be faulted, and replaces it. Both values are
             // kept for later reconnects.
             if (com != null) {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IKNmRcmrfWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmRcmrfWCF>(pStDireccion, pStServicio).Channel;
         }
 
         public void Dispose() {
